@@ -58,22 +58,130 @@ namespace KFdEnfunBD.Tests
             Assert.NotEmpty(error);
         }
 
+        /// <summary>
+        /// Makes the table and writes the records (1, Ana) and (2, Luis) to it.
+        /// </summary>
+        void Escribir(string tabla)
+        {
+            Sql("CREATE TABLE " + tabla + " (ID INTEGER, NOMBRE TEXT)");
+            int errores;
+            object ownerData = null;
+            Assert.Equal(DBNull.Value, cliente.AS_ApplyUpdates(tabla, Encoding.UTF8.GetBytes("1\tAna\n2\tLuis"), -1, out errores, ref ownerData));
+            Assert.Equal(0, errores);
+        }
+
+        string Leer(string tabla, int count, string sql, object parametros, out int registros)
+        {
+            object ownerData = null;
+            object paquete = cliente.AS_GetRecords(tabla, count, out registros, 0, sql, ref parametros, ref ownerData);
+            Assert.Equal("", parametros);
+            return Texto(paquete);
+        }
+
         [Fact]
         public void AS_ApplyUpdatesYAS_GetRecords()
         {
-            Sql("CREATE TABLE CLIENTES (ID INTEGER, NOMBRE TEXT)");
-            int errores;
-            object ownerData = null;
-            object resultado = cliente.AS_ApplyUpdates("CLIENTES", Encoding.UTF8.GetBytes("1\tAna\n2\tLuis"), -1, out errores, ref ownerData);
-            Assert.Equal(DBNull.Value, resultado);
-            Assert.Equal(0, errores);
-
+            Escribir("CLIENTES");
             int registros;
-            object parametros = DBNull.Value;
-            Assert.Equal("1\tAna\n2\tLuis", Texto(cliente.AS_GetRecords("CLIENTES", -1, out registros, 0, null, ref parametros, ref ownerData)));
+            Assert.Equal("1\tAna\n2\tLuis", Leer("CLIENTES", -1, null, DBNull.Value, out registros));
             Assert.Equal(2, registros);
-            Assert.Equal("1\tAna", Texto(cliente.AS_GetRecords("CLIENTES", 1, out registros, 0, null, ref parametros, ref ownerData)));
+            Assert.Equal("1\tAna", Leer("CLIENTES", 1, null, DBNull.Value, out registros));
             Assert.Equal(1, registros);
+            Assert.Equal("2\tLuis", Leer("CLIENTES", -1, "SELECT * FROM CLIENTES WHERE NOMBRE = @1", "Luis", out registros));
+            Assert.Contains("CLIENTES", (string)cliente.AS_GetProviderNames());
+        }
+
+        [Fact]
+        public void AS_GetParamsAS_RowRequestYAS_DataRequest()
+        {
+            Escribir("PRODUCTOS");
+            object ownerData = null;
+            Assert.Equal("ID,NOMBRE", cliente.AS_GetParams("PRODUCTOS", ref ownerData));
+            Assert.Equal("2\tLuis", Texto(cliente.AS_RowRequest("PRODUCTOS", Encoding.UTF8.GetBytes("2\tx"), 0, ref ownerData)));
+            Assert.Equal("1\tAna", Texto(cliente.AS_DataRequest("PRODUCTOS", new object[] { 1 })));
+        }
+
+        [Fact]
+        public void AS_Execute()
+        {
+            Escribir("CARGOS");
+            object parametros = "Eva";
+            object ownerData = null;
+            cliente.AS_Execute("CARGOS", "UPDATE CARGOS SET NOMBRE = @1 WHERE ID = 1", ref parametros, ref ownerData);
+            Assert.Equal(1, ownerData);
+            int registros;
+            Assert.Equal("1\tEva\n2\tLuis", Leer("CARGOS", -1, null, DBNull.Value, out registros));
+        }
+
+        [Fact]
+        public void EjecutarSQL()
+        {
+            Assert.Equal(new object[] { "3\tx" }, Sql("SELECT @1 + 1, @2", 2, "x"));
+            object dataOut;
+            string error;
+            Assert.Equal(1, cliente.EjecutarSQL(new object[] { "SELEC 1" }, out dataOut, out error));
+            Assert.Contains("syntax error", error);
+        }
+
+        [Fact]
+        public void BuscarFechaServidor()
+        {
+            Assert.True(Math.Abs((cliente.BuscarFechaServidor() - DateTime.Now).TotalMinutes) < 1);
+        }
+
+        [Fact]
+        public void LlamadasLleganAlServidor()
+        {
+            Sql("DELETE FROM LLAMADAS");
+            object dataOut;
+            string error;
+            Assert.Equal(2, cliente.Generic(new object[] { "a", "b" }, out dataOut));
+            Assert.Equal(new object[] { "a", "b" }, dataOut);
+            Assert.Equal(1, cliente.Generic(DBNull.Value, out dataOut));
+            Assert.Equal(new object[] { "" }, dataOut);
+            cliente.BuscarPathProgramaArreglo(new object[] { "P1" }, "x", "A", "ana", out dataOut);
+            Assert.Equal(new object[] { "P1" }, dataOut);
+            Assert.Equal(3, cliente.GenerarRMT(new object[] { "r", "m", "t" }));
+            cliente.AsignaEmpresa(new object[] { "E1" });
+            cliente.ActualizarSalidas("PROG");
+            Assert.Equal(0, cliente.DiviPol(new object[] { "05" }, out dataOut, out error));
+            Assert.Equal(new object[] { "05" }, dataOut);
+
+            Assert.Equal(new object[]
+            {
+                "Generic\ta\tb", "Generic\t", "BuscarPathProgramaArreglo\tP1\tx\tA\tana", "GenerarRMT\tr\tm\tt",
+                "AsignaEmpresa\tE1", "ActualizarSalidas\tPROG", "DiviPol\t05"
+            }, Sql("SELECT * FROM LLAMADAS"));
+        }
+
+        [Fact]
+        public void ReconectaTrasCaidaDelServidor()
+        {
+            Escribir("SEDES");
+            host.Abort();
+            host = ServidorAplicacion.Abrir(Puerto);
+            int registros;
+            Assert.Equal("1\tAna\n2\tLuis", Leer("SEDES", -1, null, DBNull.Value, out registros));
+
+            host.Abort();
+            host = ServidorAplicacion.Abrir(Puerto);
+            Assert.Equal(new object[] { "2" }, Sql("SELECT COUNT(*) FROM SEDES"));
+        }
+
+        [Fact]
+        public void ProgramLoginSinArregloEsComException()
+        {
+            object dataOut;
+            string error;
+            Assert.Throws<COMException>(() => cliente.ProgramLogin("ana", out dataOut, out error));
+        }
+
+        [Fact]
+        public void LlamadaTrasDisposeEsComException()
+        {
+            cliente.Dispose();
+            int registros;
+            Assert.Throws<COMException>(() => Leer("CLIENTES", -1, null, DBNull.Value, out registros));
         }
 
         [Fact]
