@@ -181,16 +181,14 @@ namespace KFdEnfunBD.Tests
         {
             cliente.Dispose();
             int registros;
-            Assert.Throws<COMException>(() => Leer("CLIENTES", -1, null, DBNull.Value, out registros));
+            Assert.Throws<COMException>(() => Leer("LLAMADAS", -1, null, DBNull.Value, out registros));
         }
 
         [Fact]
         public void ConsultaSobreTablaQueNoExisteEsComException()
         {
             int registros;
-            object parametros = DBNull.Value;
-            object ownerData = null;
-            COMException ex = Assert.Throws<COMException>(() => cliente.AS_GetRecords("NO_EXISTE", -1, out registros, 0, null, ref parametros, ref ownerData));
+            COMException ex = Assert.Throws<COMException>(() => Leer("NO_EXISTE", -1, null, DBNull.Value, out registros));
             Assert.Contains("no such table", ex.Message);
         }
     }
