@@ -41,11 +41,10 @@ namespace KFdEnfunBD
             // The channel must be replaced before logging in, because the service contract
             // requires a session and the old faulted channel cannot carry one.
             Set_Appserver(g_valueA, g_valueB);
-            // Login result 1 is treated as failure and raised with the service's error text.
-            // ProgramLogin returns 0 when the login call itself hits a communication or timeout
-            // error, so the reconnect carries on and the retried call runs without a fresh
-            // session.
-            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            // Login result 1 is treated as failure and raised with the service's error text. So is
+            // a login call that hits a communication or timeout error, which ProgramLogin reports
+            // as 0 with the integer 0 in place of the output array.
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
             {
                 throw new COMException(g_Txterror);
             }
@@ -92,11 +91,10 @@ namespace KFdEnfunBD
                 var data = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return data == null ? DBNull.Value : (object)data;
             }
-            catch (TimeoutException)
+            catch (TimeoutException t)
             {
-                InicializaServer();
-                var data = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return data == null ? DBNull.Value : (object)data;
+                // A timeout is not retried: the server may already have applied the Delta.
+                throw new COMException(t.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -518,16 +516,10 @@ namespace KFdEnfunBD
                 pDataOUT = dataOUT;
                 return intResult;
             }
-            catch (TimeoutException)
+            catch (TimeoutException t)
             {
-                // Timeouts are retried here as well, although the first attempt may already have
-                // run on the server.
-                InicializaServer();
-                object[] dataIn = (object[])pDataIN;
-                object[] dataOUT;
-                int intResult = com.EjecutarSQL(dataIn, out dataOUT, out pStError);
-                pDataOUT = dataOUT;
-                return intResult;
+                // A timeout is not retried: the first attempt may already have run on the server.
+                throw new COMException(t.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

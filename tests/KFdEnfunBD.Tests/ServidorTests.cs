@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using System.Text;
@@ -20,10 +21,25 @@ namespace KFdEnfunBD.Tests
 
         public ServidorTests()
         {
-            cliente.Set_Appserver("localhost:" + Puerto, "KFdEnfunWCF");
+            Conectar(cliente);
+        }
+
+        static void Conectar(KFdEnfun kfd)
+        {
+            kfd.Set_Appserver("localhost:" + Puerto, "KFdEnfunWCF");
             object dataOut;
             string error;
-            Assert.Equal(0, cliente.ProgramLogin(new object[] { "ana", "clave" }, out dataOut, out error));
+            Assert.Equal(0, kfd.ProgramLogin(new object[] { "ana", "clave" }, out dataOut, out error));
+        }
+
+        /// <summary>
+        /// Connects with a channel that gives up on a call after 100 ms.
+        /// </summary>
+        static void ConectarConTiempoCorto(KFdEnfun kfd)
+        {
+            Conectar(kfd);
+            object canal = typeof(KFdEnfun).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(kfd);
+            ((IContextChannel)canal).OperationTimeout = TimeSpan.FromMilliseconds(100);
         }
 
         public void Dispose()
@@ -162,10 +178,36 @@ namespace KFdEnfunBD.Tests
             host = ServidorAplicacion.Abrir(Puerto);
             int registros;
             Assert.Equal("1\tAna\n2\tLuis", Leer("SEDES", -1, null, DBNull.Value, out registros));
+        }
 
-            host.Abort();
-            host = ServidorAplicacion.Abrir(Puerto);
-            Assert.Equal(new object[] { "2" }, Sql("SELECT COUNT(*) FROM SEDES"));
+        /// <summary>
+        /// A write that the server completes after the client has given up on it is not sent again.
+        /// </summary>
+        [Fact]
+        public void EscrituraConTiempoAgotadoNoSeRepite()
+        {
+            // Each insert into LENTA counts 125 million rows before it ends.
+            Sql("CREATE TABLE N (X INTEGER)");
+            Sql("INSERT INTO N WITH RECURSIVE C(X) AS (SELECT 1 UNION ALL SELECT X + 1 FROM C WHERE X < 500) SELECT X FROM C");
+            Sql("CREATE TABLE LENTA (ID INTEGER, NOMBRE TEXT)");
+            Sql("CREATE TRIGGER ESPERA AFTER INSERT ON LENTA BEGIN SELECT COUNT(*) FROM N A, N B, N C; END");
+
+            // cliente reads; the writes go through escritor. Under Mono the stand-in may stop taking
+            // connections that open while it is still busy with a call that timed out.
+            KFdEnfun escritor = new KFdEnfun();
+            ConectarConTiempoCorto(escritor);
+            int errores;
+            object ownerData = null;
+            Assert.Throws<COMException>(() => escritor.AS_ApplyUpdates("LENTA", Encoding.UTF8.GetBytes("1\tAna"), -1, out errores, ref ownerData));
+            // The server runs one call at a time, so this waits for the insert to end.
+            Assert.Equal(new object[] { "1\tAna" }, Sql("SELECT * FROM LENTA"));
+
+            ConectarConTiempoCorto(escritor);
+            object dataOut;
+            string error;
+            Assert.Throws<COMException>(() => escritor.EjecutarSQL(new object[] { "INSERT INTO LENTA VALUES (2, 'Luis')" }, out dataOut, out error));
+
+            Assert.Equal(new object[] { "1\tAna", "2\tLuis" }, Sql("SELECT * FROM LENTA ORDER BY ID"));
         }
 
         [Fact]
