@@ -25,8 +25,8 @@ namespace KFdEnfunBD
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_server;
+        string g_service;
 
         public KFdEnfun()
         { }
@@ -40,7 +40,7 @@ namespace KFdEnfunBD
         {
             // The channel must be replaced before logging in, because the service contract
             // requires a session and the old faulted channel cannot carry one.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_server, g_service);
             // Login result 1 is treated as failure and raised with the service's error text. So is
             // a login call that hits a communication or timeout error, which ProgramLogin reports
             // as 0 with the integer 0 in place of the output array.
@@ -50,14 +50,14 @@ namespace KFdEnfunBD
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string server, string service)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_server = server;
+            g_service = service;
 
             // Each call builds a new wrapper and channel. The previous channel in com is
             // overwritten without being closed here.
-            ServiceWrapper<ServiceReference.IKFdEnfunWCF> serviceWrapper = new ServiceWrapper<ServiceReference.IKFdEnfunWCF>(valueA, valueB);
+            ServiceWrapper<ServiceReference.IKFdEnfunWCF> serviceWrapper = new ServiceWrapper<ServiceReference.IKFdEnfunWCF>(server, service);
 
             com = serviceWrapper.Channel;
         }
