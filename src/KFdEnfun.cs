@@ -21,7 +21,7 @@ namespace KFdEnfunBD
         /// Text sent to the client, after the exception type name, on timeouts and dropped
         /// connections that are not retried.
         /// </summary>
-        private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        private string MensajeInactividad = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         object g_data_in;
         object g_data_out;
         string g_Txterror;
@@ -94,7 +94,7 @@ namespace KFdEnfunBD
             catch (TimeoutException t)
             {
                 // A timeout is not retried: the server may already have applied the Delta.
-                throw new COMException(t.GetType().FullName + Message);
+                throw new COMException(t.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -188,7 +188,7 @@ namespace KFdEnfunBD
             {
                 // A timeout here is not retried. The client gets the exception type name followed
                 // by the inactivity message.
-                throw new COMException(t.GetType().FullName + Message);
+                throw new COMException(t.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -210,7 +210,7 @@ namespace KFdEnfunBD
             }
             catch (TimeoutException t)
             {
-                throw new COMException(t.GetType().FullName + Message);
+                throw new COMException(t.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -232,7 +232,7 @@ namespace KFdEnfunBD
             }
             catch (TimeoutException t)
             {
-                throw new COMException(t.GetType().FullName + Message);
+                throw new COMException(t.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -254,7 +254,7 @@ namespace KFdEnfunBD
             }
             catch (TimeoutException t)
             {
-                throw new COMException(t.GetType().FullName + Message);
+                throw new COMException(t.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -278,7 +278,7 @@ namespace KFdEnfunBD
             }
             catch (TimeoutException t)
             {
-                throw new COMException(t.GetType().FullName + Message);
+                throw new COMException(t.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -357,11 +357,11 @@ namespace KFdEnfunBD
             }
             catch (CommunicationException xr)
             {
-                throw new COMException(xr.GetType().FullName + Message);
+                throw new COMException(xr.GetType().FullName + MensajeInactividad);
             }
             catch (TimeoutException tt)
             {
-                throw new COMException(tt.GetType().FullName + Message);
+                throw new COMException(tt.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -379,11 +379,11 @@ namespace KFdEnfunBD
             }
             catch (CommunicationException x)
             {
-                throw new COMException(x.GetType().FullName + "  " + Message);
+                throw new COMException(x.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException t)
             {
-                throw new COMException(t.GetType().FullName + "  " + Message);
+                throw new COMException(t.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -400,11 +400,11 @@ namespace KFdEnfunBD
             }
             catch (CommunicationException x)
             {
-                throw new COMException(x.GetType().FullName + "  " + Message);
+                throw new COMException(x.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException t)
             {
-                throw new COMException(t.GetType().FullName + "  " + Message);
+                throw new COMException(t.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -427,11 +427,11 @@ namespace KFdEnfunBD
             }
             catch (CommunicationException x)
             {
-                throw new COMException(x.GetType().FullName + "  " + Message);
+                throw new COMException(x.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException t)
             {
-                throw new COMException(t.GetType().FullName + "  " + Message);
+                throw new COMException(t.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -454,11 +454,11 @@ namespace KFdEnfunBD
             }
             catch (CommunicationException x)
             {
-                throw new COMException(x.GetType().FullName + "  " + Message);
+                throw new COMException(x.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException t)
             {
-                throw new COMException(t.GetType().FullName + "  " + Message);
+                throw new COMException(t.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -479,11 +479,11 @@ namespace KFdEnfunBD
             }
             catch (CommunicationException x)
             {
-                throw new COMException(x.GetType().FullName + "  " + Message);
+                throw new COMException(x.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException t)
             {
-                throw new COMException(t.GetType().FullName + "  " + Message);
+                throw new COMException(t.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -519,7 +519,7 @@ namespace KFdEnfunBD
             catch (TimeoutException t)
             {
                 // A timeout is not retried: the first attempt may already have run on the server.
-                throw new COMException(t.GetType().FullName + "  " + Message);
+                throw new COMException(t.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -542,11 +542,11 @@ namespace KFdEnfunBD
             }
             catch (CommunicationException x)
             {
-                throw new COMException(x.GetType().FullName + "  " + Message);
+                throw new COMException(x.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException t)
             {
-                throw new COMException(t.GetType().FullName + "  " + Message);
+                throw new COMException(t.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception ex)
             {
