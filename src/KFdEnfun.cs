@@ -76,7 +76,7 @@ namespace KFdEnfunBD
                 var data = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 // A null result goes back to COM as DBNull.Value, so the client receives an empty
                 // variant rather than a null reference.
-                return data == null ? DBNull.Value : (object)data;
+                return data == null ? DBNull.Value : data;
 
             }
             catch (FaultException x)
@@ -89,7 +89,7 @@ namespace KFdEnfunBD
                 // failed call assigned to it before the retry.
                 InicializaServer();
                 var data = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return data == null ? DBNull.Value : (object)data;
+                return data == null ? DBNull.Value : data;
             }
             catch (TimeoutException t)
             {
@@ -118,7 +118,7 @@ namespace KFdEnfunBD
             }
 
             object[] arrParams;
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
                 arrParams = (object[])Params;
             else
             {
@@ -444,9 +444,7 @@ namespace KFdEnfunBD
             try
             {
                 object[] dataIN = (object[])pDataIN;
-                int intResult = com.GenerarRMT(dataIN);
-
-                return intResult;
+                return com.GenerarRMT(dataIN);
             }
             catch (FaultException x)
             {
